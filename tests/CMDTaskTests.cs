@@ -10,6 +10,14 @@ public class CMDTaskTests
 {
     private readonly string sDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 
+    public CMDTaskTests()
+    {
+        // The devices that stubs/devcon sees.
+        string sDevices = Path.Combine(this.sDir, "devices.txt");
+        File.WriteAllLines(sDevices, new[] { @"USB\VID_1234&PID_5678&REV_0102 Arm", @"USB\VID_1234&PID_5679&REV_0200 Gripper", @"USB\VID_0A0B&PID_0C0D&REV_1A2B Hub" });
+        Environment.SetEnvironmentVariable("DEVCON_DEVICES", sDevices);
+    }
+
     private CMDTask_Prototype Run(CMDTask_Prototype.TASK_MODE Mode, string sCMD, UInt32 Failcount)
     {
         CMDTask_Prototype CmdTask = new CMDTask_Prototype();
@@ -35,5 +43,34 @@ public class CMDTaskTests
 
         Assert.False(CmdTask.Result);
         Assert.Equal(3, File.ReadAllLines(Path.Combine(this.sDir, "runs.txt")).Length);
+    }
+
+    [Theory]
+    [InlineData(@"USB\VID_1234&PID_5678*", true)]
+    [InlineData(@"USB\VID_1234*", false)]                                                                                   // Matches two devices.
+    public void FindDevice_IsTrueOnlyWhenEachCommandFindsOneDevice(string sSecondPattern, bool bExpected)
+    {
+        CMDTask_Prototype CmdTask = this.Run(CMDTask_Prototype.TASK_MODE.FIND_DEVICE_WITH_DEVCON, @"devcon find ""USB\VID_0A0B&PID_0C0D*"" && devcon find """ + sSecondPattern + @"""", 0);
+
+        Assert.Equal(bExpected, CmdTask.Result);
+    }
+
+    [Fact]
+    public void ReadFWWithDevcon_ReadsEachRevisionInCommandOrder()
+    {
+        CMDTask_Prototype CmdTask = this.Run(CMDTask_Prototype.TASK_MODE.READ_FW_WITH_DEVCON, @"devcon hwids ""USB\VID_0A0B&PID_0C0D*"" && devcon hwids ""USB\VID_1234&PID_5678*""", 0);
+
+        Assert.True(CmdTask.Result);
+        Assert.Equal("1A2B", CmdTask[0]);
+        Assert.Equal("0102", CmdTask[1]);
+    }
+
+    [Fact]
+    public void ReadFWWithDevcon_AbsentDevice_ResultFalse_OtherRevisionStillRead()
+    {
+        CMDTask_Prototype CmdTask = this.Run(CMDTask_Prototype.TASK_MODE.READ_FW_WITH_DEVCON, @"devcon hwids ""USB\VID_9999&PID_5678*"" && devcon hwids ""USB\VID_1234&PID_5679*""", 0);
+
+        Assert.False(CmdTask.Result);
+        Assert.Equal("0200", CmdTask[1]);
     }
 }
