@@ -23,7 +23,7 @@ namespace Global.Classes
             }
             CMDTask_Prototype.TASK_MODE Mode = (CMDTask_Prototype.TASK_MODE)Enum.Parse(typeof(CMDTask_Prototype.TASK_MODE), args[0]);
 
-            CMDTask_Prototype CmdTask = new CMDTask_Prototype();
+            CMDTask_Prototype CmdTask = new CMDTask();
             if (bFromTxt)
             {
                 CmdTask.Task_Initialization(args[1], args[2], args[5], uiFailcount, uiDelaytime);

@@ -20,7 +20,7 @@ public class CMDTaskTests
 
     private CMDTask_Prototype Run(CMDTask_Prototype.TASK_MODE Mode, string sCMD, UInt32 Failcount)
     {
-        CMDTask_Prototype CmdTask = new CMDTask_Prototype();
+        CMDTask_Prototype CmdTask = new CMDTask();
         CmdTask.Task_Initialization(Mode, this.sDir, sCMD, Failcount, 0);
         Program.WaitForTask(CmdTask);
         Assert.True(CmdTask.Completed);
@@ -72,5 +72,29 @@ public class CMDTaskTests
 
         Assert.False(CmdTask.Result);
         Assert.Equal("0200", CmdTask[1]);
+    }
+
+    [Fact]
+    public void ReadFWFromTxt_ReadsTheVersionTheCommandWrote()
+    {
+        CMDTask_Prototype CmdTask = new CMDTask();
+        CmdTask.Task_Initialization(this.sDir, "echo V2.14.0 > fw.txt", "fw.txt", 0, 0);
+        Program.WaitForTask(CmdTask);
+
+        Assert.True(CmdTask.Result);
+        Assert.Equal("V2.14.0", CmdTask[0]);
+    }
+
+    [Fact]
+    public void ReadFWFromTxt_FileOfAnEarlierRunIsDeleted_SoNoFileGivesResultFalse()
+    {
+        File.WriteAllText(Path.Combine(this.sDir, "fw.txt"), "V1.0.0");
+        CMDTask_Prototype CmdTask = new CMDTask();
+        CmdTask.Task_Initialization(this.sDir, "echo nothing", "fw.txt", 0, 0);
+        Program.WaitForTask(CmdTask);
+
+        Assert.False(CmdTask.Result);
+        Assert.Equal("", CmdTask[0]);
+        Assert.False(File.Exists(Path.Combine(this.sDir, "fw.txt")));
     }
 }
