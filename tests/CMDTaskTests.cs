@@ -22,6 +22,18 @@ public class CMDTaskTests
     {
         CMDTask_Prototype CmdTask = new CMDTask();
         CmdTask.Task_Initialization(Mode, this.sDir, sCMD, Failcount, 0);
+        return this.WaitUntilCompleted(CmdTask);
+    }
+
+    private CMDTask_Prototype RunFromTxt(string sCMD)
+    {
+        CMDTask_Prototype CmdTask = new CMDTask();
+        CmdTask.Task_Initialization(this.sDir, sCMD, "fw.txt", 0, 0);
+        return this.WaitUntilCompleted(CmdTask);
+    }
+
+    private CMDTask_Prototype WaitUntilCompleted(CMDTask_Prototype CmdTask)
+    {
         Program.WaitForTask(CmdTask);
         Assert.True(CmdTask.Completed);
         return CmdTask;
@@ -77,9 +89,7 @@ public class CMDTaskTests
     [Fact]
     public void ReadFWFromTxt_ReadsTheVersionTheCommandWrote()
     {
-        CMDTask_Prototype CmdTask = new CMDTask();
-        CmdTask.Task_Initialization(this.sDir, "echo V2.14.0 > fw.txt", "fw.txt", 0, 0);
-        Program.WaitForTask(CmdTask);
+        CMDTask_Prototype CmdTask = this.RunFromTxt("echo V2.14.0 > fw.txt");
 
         Assert.True(CmdTask.Result);
         Assert.Equal("V2.14.0", CmdTask[0]);
@@ -89,9 +99,7 @@ public class CMDTaskTests
     public void ReadFWFromTxt_FileOfAnEarlierRunIsDeleted_SoNoFileGivesResultFalse()
     {
         File.WriteAllText(Path.Combine(this.sDir, "fw.txt"), "V1.0.0");
-        CMDTask_Prototype CmdTask = new CMDTask();
-        CmdTask.Task_Initialization(this.sDir, "echo nothing", "fw.txt", 0, 0);
-        Program.WaitForTask(CmdTask);
+        CMDTask_Prototype CmdTask = this.RunFromTxt("echo nothing");
 
         Assert.False(CmdTask.Result);
         Assert.Equal("", CmdTask[0]);
