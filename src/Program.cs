@@ -44,7 +44,8 @@ namespace Global.Classes
                     Console.WriteLine("FW[" + i + "]: " + CmdTask[i]);
                 }
             }
-            return CmdTask.Result ? 0 : 1;
+            Environment.Exit(CmdTask.Result ? 0 : 1);                                                                      // Mono's shutdown can hang after the dispatcher and a child process were used.
+            return 0;
         }
 
         internal static void WaitForTask(CMDTask_Prototype CmdTask)                                                        // Run the dispatcher until the task is completed.
