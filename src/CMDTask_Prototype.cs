@@ -236,7 +236,7 @@ namespace Global.Classes
         public void Task_Initialization(TASK_MODE Mode, string sCMDLocation, string sCMD, UInt32 Failcount, UInt32 Delaytime)
         {
             sExeCMD = sCMD;
-            sExeLocation = sCMDLocation ?? "";
+            sExeLocation = sCMDLocation ?? ".";
             uiMaxFailCount = Failcount;
             // Each tick is 100 ms, so Delaytime is in seconds. For example, Delaytime 3 gives 30
             // ticks, about 3 s between a failed run and the next start.
@@ -281,7 +281,7 @@ namespace Global.Classes
         public void Task_Initialization(string sCMDLocation, string sCMD, string filename, UInt32 Failcount, UInt32 Delaytime)
         {
             sExeCMD = sCMD;
-            sExeLocation = sCMDLocation ?? "";
+            sExeLocation = sCMDLocation ?? ".";
             sReadFWFileName = filename;
             uiMaxFailCount = Failcount;
             uiPostponementTime = Delaytime * 10;

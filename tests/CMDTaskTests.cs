@@ -49,6 +49,18 @@ public class CMDTaskTests
     }
 
     [Fact]
+    public void ExecuteCmd_NullLocation_RunsInTheCurrentDirectory()
+    {
+        Directory.SetCurrentDirectory(this.sDir);
+        CMDTask_Prototype CmdTask = new CMDTask();
+        CmdTask.Task_Initialization(CMDTask_Prototype.TASK_MODE.ONLY_EXECUTE_CMD, null, "echo one > a.txt", 0, 0);
+        this.WaitUntilCompleted(CmdTask);
+
+        Assert.True(CmdTask.Result);
+        Assert.True(File.Exists(Path.Combine(this.sDir, "a.txt")));
+    }
+
+    [Fact]
     public void FailingChain_IsRunFailcountTimesMore_ThenResultFalse()
     {
         CMDTask_Prototype CmdTask = this.Run(CMDTask_Prototype.TASK_MODE.ONLY_EXECUTE_CMD, "echo run >> runs.txt && exit 3", 2);
