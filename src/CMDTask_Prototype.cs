@@ -98,15 +98,14 @@ namespace Global.Classes
 
         protected UInt32 GetNumOfPattern(string sPattern, string text)                                                     // Compute the number of pattern of string in the string.
         {
-            string pattern = sPattern;
             UInt32 count = 0;
-            int start = text.IndexOf(pattern, 0);
+            int start = text.IndexOf(sPattern, 0);
             while (start != -1)
             {
                 count += 1;
                 // Searching resumes after the whole match, so matches do not overlap. For example,
                 // "&&&&" counts 2.
-                start = text.IndexOf(pattern, start + pattern.Length);
+                start = text.IndexOf(sPattern, start + sPattern.Length);
             }
 
             return count;
