@@ -130,7 +130,7 @@ namespace Global.Classes
             return true;
         }
 
-        protected void Devcon_FindPVID_CMD_Analyzation(string sCMDLocation, UInt32 iNumOfElement)                          // Pick up the PIDs and VIDs from CMD content.
+        protected void Devcon_FindPVID_CMD_Analyzation(string sCMD, UInt32 iNumOfElement)                                  // Pick up the PIDs and VIDs from CMD content.
         {
             sVID.Clear();
             sPID.Clear();
@@ -143,22 +143,22 @@ namespace Global.Classes
 
             string sVIDindex = "VID_";
             string sPIDindex = "PID_";
-            int VIDstart = sCMDLocation.IndexOf(sVIDindex, 0);
-            int PIDstart = sCMDLocation.IndexOf(sPIDindex, 0);
+            int VIDstart = sCMD.IndexOf(sVIDindex, 0);
+            int PIDstart = sCMD.IndexOf(sPIDindex, 0);
             for (int i = 0; i != iNumOfElement; i++)
             {
                 // Expects each command to contain "VID_" followed later by "PID_". Each ID is
                 // taken as the next 4 characters.
-                this.sVID[i] = sCMDLocation.Substring(VIDstart + sVIDindex.Length, 4);
-                this.sPID[i] = sCMDLocation.Substring(PIDstart + sVIDindex.Length, 4);
+                this.sVID[i] = sCMD.Substring(VIDstart + sVIDindex.Length, 4);
+                this.sPID[i] = sCMD.Substring(PIDstart + sVIDindex.Length, 4);
 
                 if (i != (iNumOfElement - 1))
                 {
                     // The next VID is searched from the last PID position, so each VID/PID pair is
                     // read in the order the commands list them. The sVID, sPID and sFWVer indexes
                     // stay aligned.
-                    VIDstart = sCMDLocation.IndexOf(sVIDindex, PIDstart);
-                    PIDstart = sCMDLocation.IndexOf(sPIDindex, VIDstart);
+                    VIDstart = sCMD.IndexOf(sVIDindex, PIDstart);
+                    PIDstart = sCMD.IndexOf(sPIDindex, VIDstart);
                 }
             }
         }
