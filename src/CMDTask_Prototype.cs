@@ -150,7 +150,7 @@ namespace Global.Classes
                 // Expects each command to contain "VID_" followed later by "PID_". Each ID is
                 // taken as the next 4 characters.
                 this.sVID[i] = sCMD.Substring(VIDstart + sVIDindex.Length, 4);
-                this.sPID[i] = sCMD.Substring(PIDstart + sVIDindex.Length, 4);
+                this.sPID[i] = sCMD.Substring(PIDstart + sPIDindex.Length, 4);
 
                 if (i != (iNumOfElement - 1))
                 {
